@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class BallColor
+{
+    public int colorIndex;
+    public Color color;
+}
