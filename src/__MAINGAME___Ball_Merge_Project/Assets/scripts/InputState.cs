@@ -1,0 +1,6 @@
+public enum InputState
+{
+    up,
+    down,
+    drag
+}
