@@ -13,7 +13,7 @@ public class Game
 {
     // The player settings' bundle identifier.
     public const string Identifier = "com.dradevia.ballmerge";
-    public const string Commands = "start, drag X1 Y1 X2 Y2, wait S, quit";
+    public const string Commands = "start, drag X1 Y1 X2 Y2, wait S, watch, skip, adtest, quit";
     static readonly string[] colorNames = { "red", "green", "blue", "yellow", "purple", "grey", "joker" };
     static readonly Color[] colors =
     {
@@ -145,6 +145,12 @@ public class Game
         string command = words.Length > 0 && numbers.Count == words.Length - 1 ? words[0] : "";
         if (command == "start" && numbers.Count == 0)
             return Press(ui.mainMenuPanel, ui.StartGame);
+        if (command == "watch" && numbers.Count == 0)
+            return Press(ui.extraBallPanel, ads.ShowIncentivizedAdForExtraBalls);
+        if (command == "skip" && numbers.Count == 0)
+            return Press(ui.extraBallPanel, ui.skipButtonPressed);
+        if (command == "adtest" && numbers.Count == 0)
+            return Press(ui.mainMenuPanel, ads.TestHeyzap);
         if (command == "drag" && numbers.Count == 4)
             Drag(numbers[0], numbers[1], numbers[2], numbers[3]);
         else if (command == "wait" && numbers.Count == 1 && numbers[0] >= 0f)

@@ -9,10 +9,12 @@ using Xunit;
 public class GameTests : IDisposable
 {
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "ballmerge-" + Guid.NewGuid());
+    readonly StringWriter output = new StringWriter();
     readonly Game game;
 
     public GameTests()
     {
+        Console.SetOut(output);
         game = new Game(dataPath);
         game.Frame();
     }
@@ -31,6 +33,27 @@ public class GameTests : IDisposable
         for (int i = 0; i < balls.Count; i++)
             balls[i].transform.position = new Vector3(2f * i - 4f, 0.15f, 5f);
         return balls;
+    }
+
+    // The queue down to one grey ball, which merges with nothing, and that ball thrown.
+    void ThrowTheLastBall()
+    {
+        game.game.myMovesColors.Clear();
+        game.game.myMovesColors.Add(5);
+        game.Wait(0.3f);
+        game.Do("drag 200 100 200 45");
+    }
+
+    void EndGame()
+    {
+        StartApart();
+        ThrowTheLastBall();
+        game.Wait(3.5f);
+    }
+
+    int Interstitials()
+    {
+        return output.ToString().Split('\n').Count(line => line == "[ad] interstitial");
     }
 
     static void Touch(Ball a, Ball b)
@@ -174,5 +197,104 @@ public class GameTests : IDisposable
         Assert.Contains(balls[1], game.game.activeBalls);
         game.Wait(0.2f);
         Assert.DoesNotContain(balls[1], game.game.activeBalls);
+    }
+
+    [Fact]
+    public void AnEmptyQueueEndsTheGameWithASecondChance()
+    {
+        StartApart();
+        ThrowTheLastBall();
+        game.Wait(3.2f);
+        Assert.StartsWith("[game]", game.Screen());
+        game.Wait(0.3f);
+        Assert.StartsWith("[extra balls]", game.Screen());
+        Assert.All(game.game.activeBalls, ball => Assert.Equal(Vector3.zero, ball._rigid.velocity));
+    }
+
+    [Fact]
+    public void TheRewardedAdGivesASecondChanceOnce()
+    {
+        EndGame();
+        Assert.StartsWith("[game]", game.Do("watch"));
+        Assert.True(game.game.myMovesColors.Count >= 5);
+        Assert.True(game.touch.canMakeNewThrow);
+        Assert.True(Heyzap.HZIncentivizedAd.IsAvailable());
+        ThrowTheLastBall();
+        game.Wait(3.5f);
+        Assert.StartsWith("[menu]", game.Screen());
+    }
+
+    [Fact]
+    public void SkipOrTheTimerGoesBackToTheMenuAndSavesTheBestScore()
+    {
+        StartApart();
+        game.ui.score = 25;
+        ThrowTheLastBall();
+        game.Wait(3.5f);
+        Assert.StartsWith("[menu] score 25 | best 25 (shown)", game.Do("skip"));
+
+        StartApart();
+        game.ui.score = 12;
+        ThrowTheLastBall();
+        game.Wait(3.5f);
+        game.Wait(3.7f);
+        Assert.StartsWith("[extra balls]", game.Screen());
+        game.Wait(0.3f);
+        Assert.StartsWith("[menu] score 12 | best 25 (shown)", game.Screen());
+    }
+
+    [Fact]
+    public void TheBestScoreIsKeptAcrossARestart()
+    {
+        game.ui.bestScore = 40;
+        Game restarted = new Game(dataPath);
+        restarted.Frame();
+        Assert.StartsWith("[menu] score  | best 40 (shown)", restarted.Screen());
+    }
+
+    [Fact]
+    public void AdsShowAtTheirTimes()
+    {
+        Assert.Contains("[ad] banner at the bottom", output.ToString());
+        EndGame();
+        game.Do("skip");
+        Assert.Equal(0, Interstitials());
+        game.Wait(30f);
+        EndGame();
+        game.Do("skip");
+        Assert.Equal(1, Interstitials());
+        game.Wait(35f);
+        EndGame();
+        game.Do("skip");
+        Assert.Equal(1, Interstitials());
+        game.Wait(10f);
+        EndGame();
+        game.Do("skip");
+        Assert.Equal(2, Interstitials());
+
+        // After a rewarded ad, 90 s.
+        EndGame();
+        game.Do("watch");
+        game.Wait(50f);
+        ThrowTheLastBall();
+        game.Wait(3.5f);
+        Assert.Equal(2, Interstitials());
+        game.Wait(40f);
+        EndGame();
+        game.Do("skip");
+        Assert.Equal(3, Interstitials());
+
+        game.Do("adtest");
+        Assert.Contains("[ad] mediation test suite", output.ToString());
+    }
+
+    [Fact]
+    public void AnotherIdentifierDestroysTheScriptsAndQuits()
+    {
+        Game copied = new Game(dataPath);
+        Application.identifier = "com.example.copy";
+        copied.Frame();
+        Assert.True(copied.scripts == null);
+        Assert.True(Engine.quitting);
     }
 }
