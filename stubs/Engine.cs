@@ -21,7 +21,7 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> scene = new List<GameObject>();
         static readonly List<Routine> routines = new List<Routine>();
-        public static int frameCount;
+        static int frameCount;
         public static bool quitting;
 
         public static void Clear()

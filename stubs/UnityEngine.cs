@@ -125,7 +125,7 @@ namespace UnityEngine
             return gameObject.GetComponent<T>();
         }
 
-        internal virtual Component CloneFor(GameObject owner)
+        internal Component CloneFor(GameObject owner)
         {
             Component copy = (Component)MemberwiseClone();
             copy.gameObject = owner;
@@ -252,13 +252,6 @@ namespace UnityEngine
 
         // Each renderer gets its own copy of its material on first use.
         public Material material { get { return own ?? (own = new Material(sharedMaterial)); } }
-
-        internal override Component CloneFor(GameObject owner)
-        {
-            MeshRenderer copy = (MeshRenderer)base.CloneFor(owner);
-            copy.own = null;
-            return copy;
-        }
     }
 
     public class Animation : Behaviour

@@ -256,21 +256,14 @@ public class GameTests : IDisposable
     public void AdsShowAtTheirTimes()
     {
         Assert.Contains("[ad] banner at the bottom", output.ToString());
-        EndGame();
-        game.Do("skip");
-        Assert.Equal(0, Interstitials());
-        game.Wait(30f);
-        EndGame();
-        game.Do("skip");
-        Assert.Equal(1, Interstitials());
-        game.Wait(35f);
-        EndGame();
-        game.Do("skip");
-        Assert.Equal(1, Interstitials());
-        game.Wait(10f);
-        EndGame();
-        game.Do("skip");
-        Assert.Equal(2, Interstitials());
+        // Games ended and skipped after these waits (each game takes about 4 s): the interstitials by then.
+        foreach ((float wait, int shown) in new[] { (0f, 0), (30f, 1), (35f, 1), (10f, 2) })
+        {
+            game.Wait(wait);
+            EndGame();
+            game.Do("skip");
+            Assert.Equal(shown, Interstitials());
+        }
 
         // After a rewarded ad, 90 s.
         EndGame();
