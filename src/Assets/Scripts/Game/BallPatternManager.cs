@@ -52,12 +52,12 @@ public class BallPatternManager : MonoBehaviour
     {
         List<int> returnList = new List<int>();
 
-        Ball highestBall = activeBalls[UnityEngine.Random.Range(0, activeBalls.Count)];
+        Ball chosenBall = activeBalls[UnityEngine.Random.Range(0, activeBalls.Count)];
         int foundInstanceNo = 1;
         foreach (Ball val in activeBalls)
         {
-            if (val != highestBall)
-                if (val._ballColor.colorIndex == highestBall._ballColor.colorIndex)
+            if (val != chosenBall)
+                if (val._ballColor.colorIndex == chosenBall._ballColor.colorIndex)
                 {
                     foundInstanceNo++;
                 }
@@ -65,13 +65,13 @@ public class BallPatternManager : MonoBehaviour
         if (foundInstanceNo < 5)
         {
             for (int i = foundInstanceNo; i < 6; i++)
-                returnList.Add(highestBall._ballColor.colorIndex);
+                returnList.Add(chosenBall._ballColor.colorIndex);
         }
 
         while (returnList.Count < 11)
         {
             int val = UnityEngine.Random.Range(0, 5);
-            if (val != highestBall._ballColor.colorIndex)
+            if (val != chosenBall._ballColor.colorIndex)
                 returnList.Add(val);
         }
 

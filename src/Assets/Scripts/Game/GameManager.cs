@@ -88,12 +88,12 @@ public class GameManager : MonoBehaviour
     public List<int> GetFirstPattern()
     {
         List<int> tmpColorList = new List<int>();
-        bool ignoreJocker = false;
+        bool ignoreJoker = false;
         for (int i = 0; i < 17; i++)
         {
-            int val = Random.Range(0, (i < 5 || ignoreJocker) ? (BallColors.Count - 1) : (BallColors.Count));
+            int val = Random.Range(0, (i < 5 || ignoreJoker) ? (BallColors.Count - 1) : (BallColors.Count));
             if (val == 5)
-                ignoreJocker = true;
+                ignoreJoker = true;
             tmpColorList.Add(val);
         }
         return tmpColorList;
@@ -230,7 +230,7 @@ public class GameManager : MonoBehaviour
     void PlayMergeAnim(Transform ballTransform)
     {
         MergeParticle pt = mergeParticles[mergeAnimIndex % mergeParticles.Count];
-        pt.PlayMergePaticle(ballTransform);
+        pt.PlayMergeParticle(ballTransform);
         mergeAnimIndex++;
     }
 

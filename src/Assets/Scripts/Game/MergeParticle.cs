@@ -5,7 +5,7 @@ using UnityEngine;
 public class MergeParticle : MonoBehaviour
 {
     Transform follow;
-    public void PlayMergePaticle(Transform ballTransform)
+    public void PlayMergeParticle(Transform ballTransform)
     {
         transform.localScale = ballTransform.localScale * 5f;
         StopCoroutine("AnimTime");
