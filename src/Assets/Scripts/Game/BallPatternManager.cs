@@ -29,8 +29,7 @@ public class BallPatternManager : MonoBehaviour
         string[] colorValues = chosenPool.Split('-');
         foreach (string str in colorValues)
         {
-            int value = int.Parse(str);
-            exampleNosLeft.Add(value);
+            exampleNosLeft.Add(int.Parse(str));
         }
 
 
@@ -103,7 +102,7 @@ public class BallPatternManager : MonoBehaviour
             )
         {
             int val = UnityEngine.Random.Range(0, 5);
-            if (maxValBall == null ||( maxValBall!=null &&  val != maxValBall._ballColor.colorIndex))
+            if (maxValBall == null || val != maxValBall._ballColor.colorIndex)
                 returnList.Add(val);
         }
         if(explosionCount % 6 == 1 || explosionCount %6==2 || explosionCount%6==4 || explosionCount%6==5)
@@ -139,7 +138,7 @@ public class BallPatternManager : MonoBehaviour
         while (returnList.Count < 5)
         {
             int val = UnityEngine.Random.Range(0, 5);
-            if (maxValBall == null || (maxValBall != null && val != maxValBall._ballColor.colorIndex))
+            if (maxValBall == null || val != maxValBall._ballColor.colorIndex)
                 returnList.Add(val);
         }
 

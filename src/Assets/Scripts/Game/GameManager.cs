@@ -134,7 +134,7 @@ public class GameManager : MonoBehaviour
         {
             mergeMultiplier = 1;
         }
-        UImanager.instance.score += (mergeMultiplier * (mergeMultiplier) * (mergeVal));
+        UImanager.instance.score += mergeMultiplier * mergeMultiplier * mergeVal;
         if (mergeMultiplier > 1)
             UImanager.instance.StartCoroutine("showMultimergeText", mergeMultiplier);
         lastMergedTime = mergeTime;
@@ -193,13 +193,11 @@ public class GameManager : MonoBehaviour
     }
     public Vector3 GetPos(Transform initPos, int ballValue)
     {
-        Vector3 retVec = new Vector3(initPos.position.x, ballPositionsY[ballValue - 1], initPos.position.z);
-        return retVec;
+        return new Vector3(initPos.position.x, ballPositionsY[ballValue - 1], initPos.position.z);
     }
     public Vector3 GetPos(Vector3 initPos, int ballValue)
     {
-        Vector3 retVec = new Vector3(initPos.x, ballPositionsY[ballValue - 1], initPos.z);
-        return retVec;
+        return new Vector3(initPos.x, ballPositionsY[ballValue - 1], initPos.z);
     }
     IEnumerator IsGameOver()
     {

@@ -19,7 +19,7 @@ public class MergeParticle : MonoBehaviour
         {
             time += Time.deltaTime;
             if (follow != null)
-                transform.position = follow.transform.position + new Vector3(-0.0075f, follow.localScale.y / 2f - 0.01f, follow.localScale.z / (-2f));
+                transform.position = follow.position + new Vector3(-0.0075f, follow.localScale.y / 2f - 0.01f, follow.localScale.z / (-2f));
             else
                 time = 60;
             yield return new WaitForEndOfFrame();

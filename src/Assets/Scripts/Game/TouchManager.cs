@@ -50,7 +50,7 @@ public class TouchManager : MonoBehaviour
 
                 if (Physics.Raycast(ray, out hit, 100f, lm))
                 {
-                    starterBall.transform.position = hit.point;
+                    starterBall.position = hit.point;
 
                 }
             }
@@ -65,13 +65,11 @@ public class TouchManager : MonoBehaviour
                     if (Physics.Raycast(ray, out hit, 100f, lm))
                     {
                         endBall.transform.position = hit.point;
-                        starterBall.transform.LookAt(starterBall.transform.position + starterBall.transform.position - hit.point);
-                        shootAngle = starterBall.transform.position - hit.point;
+                        starterBall.LookAt(starterBall.position + starterBall.position - hit.point);
+                        shootAngle = starterBall.position - hit.point;
                         fireTransform.eulerAngles = new Vector3(0, starterBall.eulerAngles.y, starterBall.eulerAngles.z);
-                        {
-                            float distValue = Vector3.Distance(starterBall.position, hit.point);
-                            scaler.localScale = new Vector3(1, 0.02f, Mathf.Clamp(distValue / 0.55f, 0, 1f));
-                        }
+                        float distValue = Vector3.Distance(starterBall.position, hit.point);
+                        scaler.localScale = new Vector3(1, 0.02f, Mathf.Clamp(distValue / 0.55f, 0, 1f));
                     }
                 }
             }

@@ -123,7 +123,7 @@ public class UImanager : MonoBehaviour
     public Text multimergeTextFixed;
     IEnumerator showMultimergeText(int multiLevel)
     {
-        multimergeTextVal.text = ("x" + multiLevel).ToString();
+        multimergeTextVal.text = "x" + multiLevel;
         multimergeTextVal.gameObject.SetActive(true);
         multimergeTextFixed.gameObject.SetActive(true);
         yield return new WaitForSeconds(1f);
