@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The jobs, through the scene and the commands of the example.
+// What a player does, through the scene and the commands of the example.
 public class GameTests : IDisposable
 {
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "ballmerge-" + Guid.NewGuid());
